@@ -1,0 +1,31 @@
+using UnityEngine;
+
+/// <summary>
+/// Runs in edit mode too, so node neighbour lists are filled in the editor.
+/// </summary>
+[ExecuteInEditMode]
+public class NodeConnection : GameBehavior
+{
+    [SerializeField] private Node nodeA;
+    [SerializeField] private Node nodeB;
+    
+    private void Start()
+    {
+        // Only registered with the game loop during play.
+        if (Application.isPlaying) {
+            GameManager.RegisterConnection(this);
+        }
+        // Null-conditional calls let a half-assigned connection run in the editor.
+        nodeA?.Reconnect(nodeB, this);
+        nodeB?.Reconnect(nodeA, this);
+    }
+
+    public override void GameUpdate()
+    {
+        return;
+    }
+    public override void GameTick()
+    {
+        return;
+    }
+}
