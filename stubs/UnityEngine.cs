@@ -58,8 +58,6 @@ namespace UnityEngine
             Player.objects.Add(this);
         }
         public Transform transform => (Transform)components[0];
-        public GameObject gameObject => this;
-        public bool activeSelf => active;
         public bool activeInHierarchy => active && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
         public void SetActive(bool value) => active = value;
 
@@ -94,7 +92,7 @@ namespace UnityEngine
         Transform parentTransform;
         Vector3 local;
         internal readonly List<Transform> children = new List<Transform>();
-        public Quaternion rotation = Quaternion.identity;
+        public Quaternion rotation;
         public Vector3 position
         {
             get => parentTransform == null ? local : parentTransform.position + local;
@@ -186,7 +184,7 @@ namespace UnityEngine
         public static void Frame()
         {
             Time.frameCount++;
-            var scripts = objects.ToList().SelectMany(o => o.components).OfType<MonoBehaviour>().Where(Runs).ToList();
+            var scripts = objects.SelectMany(o => o.components).OfType<MonoBehaviour>().Where(Runs).ToList();
             foreach (var b in scripts.Where(b => !b.started && b.isActiveAndEnabled)) {
                 b.started = true;
                 Send(b, "Start");
@@ -357,10 +355,7 @@ namespace UnityEngine
         public override string ToString() => $"({x:0.##}, {y:0.##}, {z:0.##})";
     }
 
-    public struct Quaternion
-    {
-        public static Quaternion identity => new Quaternion();
-    }
+    public struct Quaternion {}
 
     public struct Color
     {

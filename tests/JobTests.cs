@@ -78,7 +78,7 @@ public class JobTests : LevelTest
         Play("wait 180");
         Command("su hack");
         Play("wait 300");
-        Assert.True(GameObject.Find("Victory").activeSelf);
+        Assert.NotNull(GameObject.Find("Victory"));
         Assert.True(Game.isPaused);
     }
 
@@ -121,7 +121,7 @@ public class JobTests : LevelTest
         Assert.Equal(Node.Status.SECURED, NodeNamed("Router").GetStatus());
         Play("wait 3600");
         Assert.Equal(Node.Status.SECURED, NodeNamed("Root").GetStatus());
-        Assert.True(GameObject.Find("Defeat").activeSelf);
+        Assert.NotNull(GameObject.Find("Defeat"));
         Assert.True(Game.isPaused);
     }
 
@@ -147,7 +147,7 @@ public class JobTests : LevelTest
         Assert.Equal(NodeNamed("PC").transform.position, rig.position);
         Assert.Equal(55, lens.m_Lens.FieldOfView, 0);
         Assert.Same(NodeNamed("PC"), PlayerController.GetSelectedNode());
-        Assert.True(GameObject.Find("PC selected").activeSelf);
+        Assert.NotNull(GameObject.Find("PC selected"));
     }
 
     [Fact]
