@@ -33,9 +33,10 @@ public static class Program
             return;
         }
         var rest = words.Length > 1 ? words[1] : "";
-        var numbers = Array.ConvertAll(rest.Split(' ', StringSplitOptions.RemoveEmptyEntries), w => float.TryParse(w, out var n) ? n : float.NaN);
+        var arguments = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+        var numbers = Array.ConvertAll(arguments, w => float.TryParse(w, out var n) ? n : float.NaN);
         var count = numbers.Length;
-        var keyKnown = Enum.TryParse(rest.Split(' ')[0], out KeyCode key) && key != KeyCode.None;
+        var keyKnown = Enum.TryParse(count > 0 ? arguments[0] : "", out KeyCode key) && key != KeyCode.None;
         switch (words[0]) {
             case "wait" when count == 1:
                 Frames((int)numbers[0]);

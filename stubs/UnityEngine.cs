@@ -459,14 +459,16 @@ namespace UnityEngine
 
         public Ray ScreenPointToRay(Vector3 point)
         {
-            var direction = new Vector3((point.x - Screen.width / 2f) / Scale, (point.y - Screen.height / 2f) / Scale, 1);
+            var scale = Scale;
+            var direction = new Vector3((point.x - Screen.width / 2f) / scale, (point.y - Screen.height / 2f) / scale, 1);
             return new Ray { origin = transform.position, direction = direction * (1 / direction.magnitude) };
         }
 
         public Vector3 WorldToScreenPoint(Vector3 point)
         {
             var d = point - transform.position;
-            return new Vector3(Screen.width / 2f + d.x / d.z * Scale, Screen.height / 2f + d.y / d.z * Scale, d.z);
+            var scale = Scale;
+            return new Vector3(Screen.width / 2f + d.x / d.z * scale, Screen.height / 2f + d.y / d.z * scale, d.z);
         }
     }
 
