@@ -15,9 +15,11 @@ public class NodeConnection : GameBehavior
         if (Application.isPlaying) {
             GameManager.RegisterConnection(this);
         }
-        // Null-conditional calls let a half-assigned connection run in the editor.
-        nodeA?.Reconnect(nodeB, this);
-        nodeB?.Reconnect(nodeA, this);
+        // A half-assigned connection joins nothing, so no node gets a null neighbour.
+        if (nodeA != null && nodeB != null) {
+            nodeA.Reconnect(nodeB, this);
+            nodeB.Reconnect(nodeA, this);
+        }
     }
 
     public override void GameUpdate()

@@ -187,6 +187,7 @@ public class JobTests : LevelTest
     [Fact]
     public void J13_EachLinkJoinsItsNodesOnce()
     {
+        SetField(new GameObject("Root-(unassigned)").AddComponent<NodeConnection>(), "nodeA", NodeNamed("Root"));
         Play("wait 1");
         Call(Find<NodeConnection>("Root-Relay"), "Start");
         Assert.Equal(new[] { NodeNamed("Relay"), NodeNamed("PC") }, NodeNamed("Root").GetConnectedNodes());
