@@ -12,7 +12,7 @@ public class Node : GameBehavior
     /// Shader property IDs are cached once to avoid string lookups every tick.
     /// </summary>
     private static int capturePropertyID = Shader.PropertyToID("_Captured");
-    private static int captureProperty2ID = Shader.PropertyToID("_glowIntensity");
+    private static int glowIntensityPropertyID = Shader.PropertyToID("_glowIntensity");
     private const bool USING_TICKS = true;
     public enum Status
     {
