@@ -210,7 +210,7 @@ public class Node : GameBehavior
     /// </summary>
     public float PercentHacked() {
         if (status != Status.HACKED) {
-            return (float)hackProgressTicks/(float)realTicksToHack;
+            return (float)hackProgressTicks/realTicksToHack;
         }
         return 1;
     }
