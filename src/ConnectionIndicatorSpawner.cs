@@ -13,7 +13,7 @@ public class ConnectionIndicatorSpawner : MonoBehaviour
     }
     void Start()
     {
-        GameObject indicatorInstance = Instantiate(indicator, transform.position, transform.rotation);
+        Instantiate(indicator, transform.position, transform.rotation);
     }
 
 }
