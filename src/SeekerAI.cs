@@ -42,7 +42,7 @@ public class SeekerAI : GameBehavior
     private bool hasPinged;
     private bool isMoving;
     /// <summary>
-    /// Always true; secondsBetweenActions and secondsSinceAction are not read by the shown code.
+    /// Always true; secondsBetweenActions and secondsSinceAction are never read.
     /// </summary>
     private const bool USING_TICKS = true;
 
